@@ -1,5 +1,7 @@
 using UnityEngine;
+using MalbersAnimations.Selector;
 using UnityEngine.AI;
+using UnityEngine.UI;
 
 /// <summary>
 /// Builds what the game's scene file holds: the battlefield and unit prefabs, with blank art.
@@ -67,5 +69,68 @@ public static class Scene
         unit.minDamage = unit.maxDamage = damage;
         unit.AttackSounds = unit.DeathSounds = new[] { new AudioClip() };
         return unit;
+    }
+
+    /// <summary>
+    /// A button with a Text child showing its name.
+    /// </summary>
+    public static Button Button(string name, Transform parent = null)
+    {
+        var button = new GameObject(name);
+        button.transform.SetParent(parent);
+        var text = new GameObject("Text");
+        text.transform.SetParent(button.transform);
+        text.AddComponent<Text>().text = name;
+        return button.AddComponent<Button>();
+    }
+
+    /// <summary>
+    /// The rate-us prompt: its panel holds "Rate" and "Later".
+    /// </summary>
+    public static RateUs RateUs()
+    {
+        var root = new GameObject("RateUs");
+        root.SetActive(false);
+        var rateUs = root.AddComponent<RateUs>();
+        rateUs.RateUsPanel = new GameObject("RateUsPanel");
+        rateUs.RateUsPanel.transform.SetParent(root.transform);
+        Button("Rate", rateUs.RateUsPanel.transform).onClick.AddListener(rateUs.OnRateUsClicked);
+        Button("Later", rateUs.RateUsPanel.transform).onClick.AddListener(rateUs.OnLaterClicked);
+        root.SetActive(true);
+        return rateUs;
+    }
+
+    /// <summary>
+    /// Buttons "Tier 1" to "Tier 4" and four tier roots with a dino each, shown by the selector.
+    /// </summary>
+    public static SelectTier TierSelect()
+    {
+        var root = new GameObject("SelectTier");
+        root.AddComponent<SelectorManager>();
+        var selectTier = root.AddComponent<SelectTier>();
+        selectTier.Buttons = new Button[4];
+        selectTier.Tiers = new GameObject[4];
+        for (int i = 0; i < 4; i++)
+        {
+            selectTier.Buttons[i] = Button("Tier " + (i + 1), root.transform);
+            selectTier.Buttons[i].gameObject.AddComponent<TierButtonsHandler>().NotAvailableText = "Not available";
+            selectTier.Tiers[i] = new GameObject("Tier " + (i + 1) + " dinos");
+            new GameObject("Tier " + (i + 1) + " dino").transform.SetParent(selectTier.Tiers[i].transform);
+        }
+        return selectTier;
+    }
+
+    /// <summary>
+    /// A hidden shop panel that previews the item while it is shown.
+    /// </summary>
+    public static ShopItemInstance ShopPreview(ShopItem item)
+    {
+        var panel = new GameObject("ShopPanel");
+        panel.SetActive(false);
+        var preview = panel.AddComponent<ShopItemInstance>();
+        preview.Item = item;
+        preview.InstanceLocalPosition = new Vector3(0, 0, 2);
+        preview.InstanceLocalRotation = new Vector3(0, 180, 0);
+        return preview;
     }
 }

@@ -29,6 +29,9 @@ public class RateUs : MonoBehaviour
 
     public void OnRateUsClicked()
     {
+        Application.OpenURL("market://details?id=" + Application.identifier);
+        TargetPlayCount = int.MaxValue;
+        RateUsPanel.SetActive(false);
     }
 
     public void OnLaterClicked()

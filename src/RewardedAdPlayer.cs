@@ -30,6 +30,7 @@ public class RewardedAdPlayer : MonoBehaviour
     public string UnityAdsID = "YOUR_UNITY_ADS_GAME_ID";
     private void Awake()
     {
+        InitializeUnityAds();
         // One rewarded video is requested up front; Chartboost only counts as ready once the cache
         // callback below fires.
         Chartboost.cacheRewardedVideo(CBLocation.Default);
@@ -102,9 +103,9 @@ public class RewardedAdPlayer : MonoBehaviour
 
     private void PlayUnityAd()
     {
-        HandleUnityShowResult(ShowResult.Finished);
         ShowOptions options = new ShowOptions();
         options.resultCallback = HandleUnityShowResult;
+        Advertisement.Show("rewardedVideoZone", options);
     }
 
     private void HandleUnityShowResult(ShowResult result)
