@@ -92,7 +92,7 @@ namespace UnityEngine
         {
             var c = (T)Activator.CreateInstance(typeof(T), true);
             // As Unity's serializer does, public arrays and strings start empty rather than null.
-            foreach (var f in typeof(T).GetFields().Where(f => f.GetValue(c) == null))
+            foreach (var f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.GetValue(c) == null))
             {
                 if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                 if (f.FieldType == typeof(string)) f.SetValue(c, "");
@@ -330,7 +330,7 @@ namespace UnityEngine
             root.m_Prefab = true;
             foreach (var (from, to) in map.Where(p => p.Key is Component))
             {
-                foreach (var f in from.GetType().GetFields().Where(f => !f.IsNotSerialized && !f.IsInitOnly))
+                foreach (var f in from.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => !f.IsNotSerialized && !f.IsInitOnly))
                 {
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }

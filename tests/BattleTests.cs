@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,14 +6,9 @@ using Object = UnityEngine.Object;
 
 public class BattleTests
 {
-    static readonly StringWriter s_Output = new StringWriter();
-
     static CharacterPlacement NewBattlefield()
     {
-        Console.SetOut(s_Output);
-        s_Output.GetStringBuilder().Clear();
-        PlayerPrefs.DeleteAll();
-        CharacterPlacement.DeathsByShopItem.Clear();
+        Fresh.Start();
         return Scene.Battlefield();
     }
 
@@ -55,7 +49,7 @@ public class BattleTests
         // so its killing blow comes before the enemy's fourth.
         var placedWins = placedDamage > enemyDamage;
         var loserHit = placedWins ? "Rex(Clone): -30" : "Raptor: -30";
-        Assert.Equal(4, s_Output.ToString().Split('\n').Count(l => l == loserHit));
+        Assert.Equal(4, Fresh.Output.ToString().Split('\n').Count(l => l == loserHit));
         Assert.Equal(placedWins ? 70f : 60f, (placedWins ? placed : enemy).lives);
         Assert.Single(Object.FindObjectsOfType<Unit>());
         Assert.Equal(placedWins ? 1 : 0, placement.EnemiesKilled);
@@ -112,20 +106,21 @@ public class BattleTests
     public void SpreadSharesEnemiesOutAmongAlliesButNotForEnemiesOrArchers()
     {
         NewBattlefield();
-        var first = Spawn("Knight", -5);
-        var second = Spawn("Knight", -5, 1);
-        var archer = Spawn("Knight", -5, -1);
+        var archer = Spawn("Knight", -5, -2);
         archer.gameObject.AddComponent<Archer>();
+        var first = Spawn("Knight", -5);
+        var second = Spawn("Knight", -5, -1);
         var nearEnemy = Spawn("Enemy", 5);
-        var farEnemy = Spawn("Enemy", 5, 4);
-        foreach (var unit in new[] { first, second, archer, nearEnemy, farEnemy }) unit.spread = true;
+        var farEnemy = Spawn("Enemy", 5, 0.5f);
+        foreach (var unit in new[] { archer, first, second, nearEnemy, farEnemy }) unit.spread = true;
         CharacterPlacement.Instance.StartBattle();
         Host.Frame(0.02f);
+        // The archer is not counted, so the first takes the nearest enemy and the second the other.
+        Assert.Equal(nearEnemy.transform, archer.currentTarget);
         Assert.Equal(nearEnemy.transform, first.currentTarget);
         Assert.Equal(farEnemy.transform, second.currentTarget);
-        Assert.Equal(nearEnemy.transform, archer.currentTarget);
         Assert.Equal(first.transform, nearEnemy.currentTarget);
-        Assert.Equal(second.transform, farEnemy.currentTarget);
+        Assert.Equal(first.transform, farEnemy.currentTarget);
     }
 
     [Fact]
@@ -165,6 +160,16 @@ public class BattleTests
         aura.lives = 50f;
         Host.Run(1f);
         Assert.Equal(51f, aura.lives, 1);
+
+        // An attack speed aura takes the 2 s between attacks down to 1.9 s: more hits in 40 s.
+        NewBattlefield();
+        var fast = Spawn("Knight", -3);
+        (fast.AttackSpeedAura, fast.lives) = (true, 1000f);
+        var slow = Spawn("Enemy", 3);
+        slow.lives = 1000f;
+        CharacterPlacement.Instance.StartBattle();
+        Host.Run(40f);
+        Assert.True(slow.lives < fast.lives);
     }
 
     [Fact]

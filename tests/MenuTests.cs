@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using MalbersAnimations.Selector;
 using UnityEngine;
@@ -9,16 +7,6 @@ using Object = UnityEngine.Object;
 
 public class MenuTests
 {
-    static readonly StringWriter s_Output = new StringWriter();
-
-    static void NewScene()
-    {
-        Console.SetOut(s_Output);
-        s_Output.GetStringBuilder().Clear();
-        PlayerPrefs.DeleteAll();
-        Host.Reset();
-    }
-
     static RateUs StartWithPlayCount(int playCount)
     {
         Host.Reset();
@@ -29,7 +17,7 @@ public class MenuTests
     [Fact]
     public void RateUsShowsAtItsTargetLaterPostponesThenRetiresRateRetires()
     {
-        NewScene();
+        Fresh.Start();
         Assert.False(StartWithPlayCount(4).RateUsPanel.activeSelf);
         var rateUs = StartWithPlayCount(5);
         Assert.True(rateUs.RateUsPanel.activeSelf);
@@ -45,14 +33,14 @@ public class MenuTests
         Assert.True(rateUs.RateUsPanel.activeSelf);
         rateUs.OnRateUsClicked();
         Assert.False(rateUs.RateUsPanel.activeSelf);
-        Assert.Contains("OpenURL market://details?id=" + Application.identifier, s_Output.ToString());
+        Assert.Contains("OpenURL market://details?id=" + Application.identifier, Fresh.Output.ToString());
         Assert.False(StartWithPlayCount(1000).RateUsPanel.activeSelf);
     }
 
     [Fact]
     public void RewardedAdsPlayOneReadyNetworkOrTakeTurnsAndRewardOnceAVideo()
     {
-        NewScene();
+        Fresh.Start();
         var player = new GameObject("Ads").AddComponent<RewardedAdPlayer>();
         int rewards = 0;
         player.RewardGranted += () => rewards++;
@@ -62,7 +50,7 @@ public class MenuTests
         player.PlayRewardedVideo();
         Host.Frame(0.02f);
         for (int i = 0; i < 3; i++) player.PlayRewardedVideo();
-        var videos = s_Output.ToString().Split('\n').Where(l => l.StartsWith("Unity Ads") || l.StartsWith("Chartboost")).Select(l => l.Split(' ')[0]);
+        var videos = Fresh.Output.ToString().Split('\n').Where(l => l.StartsWith("Unity Ads") || l.StartsWith("Chartboost")).Select(l => l.Split(' ')[0]);
         Assert.Equal(new[] { "Unity", "Unity", "Chartboost", "Unity" }, videos);
         Assert.Equal(4, rewards);
 
@@ -77,7 +65,7 @@ public class MenuTests
     [Fact]
     public void TierButtonsShowTheirTierAndTheLevelLocksLaterTiers()
     {
-        NewScene();
+        Fresh.Start();
         PlayerPrefs.SetInt("__level", 12);
         var selectTier = Scene.TierSelect();
         var selector = selectTier.GetComponent<SelectorManager>();
@@ -95,7 +83,7 @@ public class MenuTests
     [Fact]
     public void ShopPreviewShowsTheItemWhileEnabled()
     {
-        NewScene();
+        Fresh.Start();
         var item = ScriptableObject.CreateInstance<ShopItem>();
         item.Prefab = Scene.UnitPrefab("Rex", "Knight", 100f, 20f).gameObject;
         var preview = Scene.ShopPreview(item);
