@@ -1,5 +1,5 @@
-using UnityEngine;
 using MalbersAnimations.Selector;
+using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
 

@@ -8,22 +8,22 @@ public class AttackingState : StateMachineBehaviour
 {
     public float AttackNormalizedTime;
 
-    private float m_NextAttackTime;
+    private float m_NextEventTime;
     private bool m_AttackEvent;
     private bool m_FinishedEvent;
 
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         animator.SetBool("Attacking", true);
-        m_NextAttackTime = AttackNormalizedTime;
+        m_NextEventTime = AttackNormalizedTime;
     }
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        if (stateInfo.normalizedTime >= m_NextAttackTime)
+        if (stateInfo.normalizedTime >= m_NextEventTime)
         {
             m_AttackEvent = true;
-            m_NextAttackTime += 1f;
+            m_NextEventTime += 1f;
         }
     }
 

@@ -55,6 +55,7 @@ public class BattleTests
         Assert.Equal(placedWins ? 1 : 0, placement.EnemiesKilled);
         CharacterPlacement.DeathsByShopItem.TryGetValue("raptor", out var deaths);
         Assert.Equal(placedWins ? 0 : 1, deaths);
+        Assert.Equal(!placedWins, CharacterPlacement.IconsByShopItem.ContainsValue(item.Icon));
         Assert.Equal(placedWins ? 2 : 1, PlayerPrefs.GetInt("bsOwnedraptor"));
     }
 
