@@ -400,8 +400,10 @@ namespace UnityEngine
         // Identical messages in a row are collapsed, as in the console's Collapse view.
         static void Write(System.IO.TextWriter writer, object message)
         {
-            if (s_Last == (s_Last = message?.ToString())) return;
-            writer.WriteLine(s_Last);
+            var text = message?.ToString();
+            if (text == s_Last) return;
+            s_Last = text;
+            writer.WriteLine(text);
         }
 
         public static void Log(object message) => Write(Console.Out, message);
