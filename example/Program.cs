@@ -14,13 +14,13 @@ static class Program
     static void Main()
     {
         var placement = Scene.Battlefield();
-        var raptor = Item("raptor", Scene.UnitPrefab("Raptor", "Knight", 120f, 25f));
+        var raptor = Scene.Item("raptor", Scene.UnitPrefab("Raptor", "Knight", 120f, 25f).gameObject);
         var archer = Scene.UnitPrefab("Archer", "Knight", 80f, 15f);
         (archer.IsRanged, archer.RangedAttackDistance, archer.Projectile) = (true, 10f, Host.Prefab("Arrow"));
         archer.Projectile.AddComponent<ProjectileCollider>();
         archer.gameObject.AddComponent<Archer>();
         placement.Place(raptor, new Vector3(-10, 0, -2));
-        placement.Place(Item("archer", archer), new Vector3(-12, 0, 2));
+        placement.Place(Scene.Item("archer", archer.gameObject), new Vector3(-12, 0, 2));
         Object.Instantiate(Scene.UnitPrefab("Rex", "Enemy", 150f, 20f).gameObject, new Vector3(10, 0, 0), Quaternion.identity);
         var ankylo = Scene.UnitPrefab("Ankylo", "Enemy", 150f, 15f);
         ankylo.AttackType = Unit.DinoAttackType.Area;
@@ -58,13 +58,6 @@ static class Program
             }
             Host.Frame(0.02f);
         }
-    }
-
-    static ShopItem Item(string id, Unit prefab)
-    {
-        var item = ScriptableObject.CreateInstance<ShopItem>();
-        (item.Id, item.Icon, item.Prefab) = (id, new Sprite(), prefab.gameObject);
-        return item;
     }
 
     static void PrintScreen(RateUs rateUs, SelectTier selectTier, ShopItemInstance preview)

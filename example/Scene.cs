@@ -72,6 +72,16 @@ public static class Scene
     }
 
     /// <summary>
+    /// A shop item with a blank icon.
+    /// </summary>
+    public static ShopItem Item(string id, GameObject prefab)
+    {
+        var item = ScriptableObject.CreateInstance<ShopItem>();
+        (item.Id, item.Icon, item.Prefab) = (id, new Sprite(), prefab);
+        return item;
+    }
+
+    /// <summary>
     /// A button with a Text child showing its name.
     /// </summary>
     public static Button Button(string name, Transform parent = null)

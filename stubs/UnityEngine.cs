@@ -260,7 +260,7 @@ namespace UnityEngine
             var actions = s_NextFrame.ToArray();
             s_NextFrame.Clear();
             foreach (var action in actions) action();
-            foreach (var b in Live<MonoBehaviour>().Where(b => !b.m_Started))
+            foreach (var b in Live<MonoBehaviour>().Where(b => !b.m_Started && b.m_Live))
             {
                 b.m_Started = true;
                 Send(b, "Start");
@@ -327,7 +327,6 @@ namespace UnityEngine
         {
             var map = new Dictionary<Object, Object>();
             var root = CopyTree(original, map);
-            root.m_Prefab = true;
             foreach (var (from, to) in map.Where(p => p.Key is Component))
             {
                 foreach (var f in from.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => !f.IsNotSerialized && !f.IsInitOnly))

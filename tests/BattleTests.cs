@@ -32,8 +32,7 @@ public class BattleTests
         var skin = Host.Prefab("RaptorSkin");
         dino.transform.SetParent(skin.transform);
         skin.AddComponent<CloneDinoWithDifferentSkin>().Dino = dino;
-        var item = ScriptableObject.CreateInstance<ShopItem>();
-        (item.Id, item.Icon, item.Prefab) = ("raptor", new Sprite(), skin);
+        var item = Scene.Item("raptor", skin);
         PlayerPrefs.SetInt("bsOwnedraptor", 2);
         placement.Place(item, new Vector3(-5, 0, 0));
         var placed = Object.FindObjectOfType<Unit>();

@@ -84,9 +84,7 @@ public class MenuTests
     public void ShopPreviewShowsTheItemWhileEnabled()
     {
         Fresh.Start();
-        var item = ScriptableObject.CreateInstance<ShopItem>();
-        item.Prefab = Scene.UnitPrefab("Rex", "Knight", 100f, 20f).gameObject;
-        var preview = Scene.ShopPreview(item);
+        var preview = Scene.ShopPreview(Scene.Item("rex", Scene.UnitPrefab("Rex", "Knight", 100f, 20f).gameObject));
         preview.gameObject.SetActive(true);
         var shown = preview.transform.GetChild(0);
         Assert.Equal("Rex(Clone)", shown.name);
