@@ -64,7 +64,7 @@ static class Program
     {
         Console.WriteLine("Units: " + string.Join(", ", Object.FindObjectsOfType<Unit>().Select(u => $"{u.name} {Mathf.Round(u.lives)}")));
         Console.WriteLine("Rate-us panel: " + (rateUs.RateUsPanel.activeSelf ? "up" : "hidden"));
-        Console.WriteLine("Tier buttons: " + string.Join(", ", selectTier.Buttons.Select(b => b.GetComponentInChildren<Text>().text + (b.interactable ? "" : " (locked)"))));
+        Console.WriteLine("Tier buttons: " + string.Join(", ", selectTier.Buttons.Select(b => b.GetComponentInChildren<Text>().text + (b.interactable ? "" : " (disabled)"))));
         Console.WriteLine("Selector shows: " + selectTier.GetComponent<SelectorManager>().ItemsRoot.name);
         Console.WriteLine("Shop preview: " + (preview.transform.childCount > 0 ? preview.transform.GetChild(0).name : "none"));
         Console.WriteLine($"Enemies killed: {CharacterPlacement.Instance.EnemiesKilled}; deaths: " +

@@ -87,7 +87,9 @@ public class SelectTier : MonoBehaviour
 
         GetComponent<MalbersAnimations.Selector.SelectorManager>().SetNewItems(Tiers[m_SelectedTierIndex]);
     
-        // Runs last so the level locks win over the selection state set above.
+        // Runs last so the level locks win over the selection state set above; it enables all
+        // buttons first, so the selected one is disabled again.
         CheckTierAvailability();
+        Buttons[m_SelectedTierIndex].interactable = false;
     }
 }

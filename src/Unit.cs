@@ -527,9 +527,9 @@ public class Unit : MonoBehaviour {
                 }
 
                 if (headLook) {
-                    Transform target = currentTarget.GetComponentInChildren<AttackTarget>().transform;
+                    AttackTarget target = currentTarget.GetComponentInChildren<AttackTarget>();
                     if (target) {
-                        headLook.SetTarget(target);
+                        headLook.SetTarget(target.transform);
                     }
                 }
             }
@@ -561,7 +561,8 @@ public class Unit : MonoBehaviour {
             walkRandomly();
         }
         else {
-            // Undoes the lower stopping distance set by walkRandomly.
+            // Undoes the agent's rotation and the lower stopping distance set by walkRandomly.
+            agent.updateRotation = false;
             if (agent.stoppingDistance != defaultStoppingDistance) {
                 agent.stoppingDistance = defaultStoppingDistance;
             }

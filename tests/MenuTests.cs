@@ -71,7 +71,7 @@ public class MenuTests
         var selector = selectTier.GetComponent<SelectorManager>();
         Host.Frame(0.02f);
         Assert.Equal(selectTier.Tiers[0], selector.ItemsRoot);
-        Assert.Equal(new[] { true, true, false, false }, selectTier.Buttons.Select(b => b.interactable));
+        Assert.Equal(new[] { false, true, false, false }, selectTier.Buttons.Select(b => b.interactable));
         Assert.Equal(new[] { "Tier 1", "Tier 2", "Not available", "Not available" }, selectTier.Buttons.Select(b => b.GetComponentInChildren<Text>().text));
         Assert.Equal(16, selectTier.Buttons[3].GetComponentInChildren<Text>().fontSize);
 
