@@ -583,8 +583,8 @@ public class Unit : MonoBehaviour {
             var targetRotation = Quaternion.LookRotation(toTarget);
             transform.rotation = Quaternion.Lerp(transform.rotation, targetRotation, Time.deltaTime * RotationLerp);
             var angle = Vector3.Angle(transform.forward, toTarget);
-            // The threshold reuses DefaultSpeed, so facing means within 10 degrees.
-            var rotatedTowardTarget = angle < DefaultSpeed;
+            // Facing means within 10 degrees.
+            var rotatedTowardTarget = angle < 10f;
 
             if (m_AttackingState.PopFinishedEvent()) {
                 // attack finished
