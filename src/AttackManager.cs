@@ -15,8 +15,7 @@ class AttackManager
     /// </summary>
     public static float ComputeAttackDamage(Unit attacker, Unit attacked)
     {
-        var randomDamage = GetRandomDamage(attacker);
-        var damageBeforeMultipliers = randomDamage;
+        var damage = GetRandomDamage(attacker);
         var attackedArmorType = attacked.ArmorType;
         var attackerAttackType = attacker.AttackType;
         var increaseFactor = 1f;
@@ -76,11 +75,11 @@ class AttackManager
             }
         }
 
-        damageBeforeMultipliers *= increaseFactor;
+        damage *= increaseFactor;
         // The armor fraction is upgraded with the attacker's level. Example: 20 damage, Normal
         // attack on Armored gives 12; with strength 2 left at 0.05 the result is 11.4.
-        damageBeforeMultipliers *= (1f - Unit.GetUpgradedValue(ArmorValues[attacked.ArmorStrength], attacker.Level));
-        return damageBeforeMultipliers;
+        damage *= (1f - Unit.GetUpgradedValue(ArmorValues[attacked.ArmorStrength], attacker.Level));
+        return damage;
     }
     /**
      * from the upgraded minimum to the upgraded maximum

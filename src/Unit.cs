@@ -419,12 +419,9 @@ public class Unit : MonoBehaviour {
     }
 
     private void DealDamage(Unit target, Vector3 hitPoint) {
-        DefenseAbilityType[] defenseAbilities = target.DefenseAbilities;
-        AttackAbilityType[] attackAbilities = AttackAbilities;
-
         var totalDamage = AttackManager.ComputeAttackDamage(this, target);
 
-        foreach (var attackAbility in attackAbilities) {
+        foreach (var attackAbility in AttackAbilities) {
             // Range(0, 100) yields 0 to 99, so "<= 15" is a 16% chance. Each listed ability rolls
             // separately, so two CriticalAttack entries can multiply damage by 9.
             if (attackAbility == AttackAbilityType.CriticalAttack && UnityEngine.Random.Range(0, 100) <= 15) {
@@ -435,7 +432,7 @@ public class Unit : MonoBehaviour {
             }
         }
 
-        foreach (var defenseAbility in defenseAbilities) {
+        foreach (var defenseAbility in target.DefenseAbilities) {
             // Rolled after the attack abilities, so a dodge cancels even a tripled hit. A freeze
             // already applied still stands.
             if (defenseAbility == DefenseAbilityType.AttackDiversion && UnityEngine.Random.Range(0, 100) <= 15) {
@@ -796,7 +793,7 @@ public class Unit : MonoBehaviour {
 
         RaycastHit hit;
 
-        if (Physics.Raycast(pos, -Vector3.up, out hit, AREA.y * 1f)) {
+        if (Physics.Raycast(pos, -Vector3.up, out hit, AREA.y)) {
             return hit.point;
         }
 
