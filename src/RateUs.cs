@@ -5,10 +5,6 @@ public class RateUs : MonoBehaviour
 {
     public GameObject RateUsPanel;
 
-    public RateUs()
-    {
-    }
-
     [ContextMenu("Clear prefs")]
     public void DebugClear()
     {
