@@ -122,7 +122,7 @@ public class RewardedAdPlayer : MonoBehaviour
     /// <summary>
     /// Every Chartboost completion grants the reward; the int argument is not read.
     /// </summary>
-    private void HandleChartboostAdComplete(CBLocation location, int r)
+    private void HandleChartboostAdComplete(CBLocation location, int reward)
     {
         if (RewardGranted == null)
             return;

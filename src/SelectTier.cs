@@ -37,27 +37,27 @@ public class SelectTier : MonoBehaviour
         int lvlAvailable = PlayerPrefs.GetInt("__level");
 
 
-        int buttonsToDisable;
+        int unlockedTierCount;
 
         // Unlocked tier count by level: under 10 gives 1, under 15 gives 2, under 25 gives 3, and
         // 25 or more locks nothing. At level 12, buttons from index 2 on are locked.
         if (lvlAvailable < 10)
         {
-            buttonsToDisable = 1;
+            unlockedTierCount = 1;
         }
         else if (lvlAvailable < 15)
         {
-            buttonsToDisable = 2;
+            unlockedTierCount = 2;
         }
         else if (lvlAvailable < 25)
         {
-            buttonsToDisable = 3;
+            unlockedTierCount = 3;
         }
         else
         {
             return;
         }
-        for (int i = buttonsToDisable; i < Buttons.Length; i++)
+        for (int i = unlockedTierCount; i < Buttons.Length; i++)
         {
             Buttons[i].interactable = false;
             Buttons[i].GetComponent<TierButtonsHandler>().ButtonText();

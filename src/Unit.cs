@@ -784,16 +784,16 @@ public class Unit : MonoBehaviour {
     /// </summary>
     public Vector3 getRandomPosition(WalkArea area) {
         var center = area.center;
-        var AREA = area.area;
+        var size = area.area;
 
-        var high_y = center.y + AREA.y / 2;
+        var high_y = center.y + size.y / 2;
 
-        var pos = new Vector3(center.x + UnityEngine.Random.Range(-AREA.x / 2, AREA.x / 2), high_y,
-            center.z + UnityEngine.Random.Range(-AREA.z / 2, AREA.z / 2));
+        var pos = new Vector3(center.x + UnityEngine.Random.Range(-size.x / 2, size.x / 2), high_y,
+            center.z + UnityEngine.Random.Range(-size.z / 2, size.z / 2));
 
         RaycastHit hit;
 
-        if (Physics.Raycast(pos, -Vector3.up, out hit, AREA.y)) {
+        if (Physics.Raycast(pos, -Vector3.up, out hit, size.y)) {
             return hit.point;
         }
 
